@@ -65,6 +65,7 @@ namespace IXVEVO.Displays.Log
 
         public void LogException(string source, Exception ex)
         {
+            WriteLog(source, EventLevel.Error, ex.ToString());
         }
 
         public void LogException(Exception ex)
@@ -74,6 +75,7 @@ namespace IXVEVO.Displays.Log
 
         public void WriteLog(string source, EventLevel logType, string message)
         {
+            WriteLog(logType, source + message);
         }
 
         public void WriteLog(EventLevel logType, string message)

@@ -81,6 +81,21 @@ namespace IXVEVO.Displays.Log.Tests
         }
 
         [Fact]
+        public void WriteLogAndLogException_WithASource_WriteTheSourceBeforeTheMessage()
+        {
+            NLogFileLogger logger = Create(EventLevel.Warning, true);
+            logger.WriteLog("Source: ", EventLevel.Informational, "left out");
+            logger.WriteLog("Source: ", EventLevel.Warning, "message");
+            logger.LogException("Source: ", new InvalidOperationException("boom"));
+
+            // The first line is the default empty header.
+            string[] lines = File.ReadAllLines(ActiveFilePath).Skip(1).ToArray();
+            Assert.Equal(2, lines.Length);
+            Assert.Matches("^" + Time + "Warn :Source: message$", lines[0]);
+            Assert.Matches("^" + Time + "Error :Source: System.InvalidOperationException: boom$", lines[1]);
+        }
+
+        [Fact]
         public void WriteLog_PastTheMaximumSize_RollsToAtMostFiveArchives()
         {
             NLogFileLogger logger = Create(EventLevel.Verbose, true);
