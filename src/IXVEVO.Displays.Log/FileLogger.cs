@@ -21,6 +21,8 @@ namespace IXVEVO.Displays.Log
 
         private readonly bool enableLog;
 
+        private static readonly object WriteLock = new object();
+
         public FileLogger(string filePath, string fileName, EventLevel logLevel, bool logEnable)
         {
             this.fileName = fileName;
@@ -90,11 +92,12 @@ namespace IXVEVO.Displays.Log
             LogEventListener.Instance.Dispose();
         }
 
-        private async void WriteToFile(string lines)
+        private void WriteToFile(string lines)
         {
+            lock (WriteLock)
             using (StreamWriter writer = new StreamWriter(StringOperator.CreatePath(filePath, fileName), true))
             {
-                await writer.WriteAsync(lines).ConfigureAwait(false);
+                writer.Write(lines);
             }
         }
 

@@ -40,6 +40,22 @@ namespace IXVEVO.Displays.Log.Tests
         }
 
         [Fact]
+        public void WriteLog_WhileTheFileIsInUse_LeavesOutThatLineAndGoesOn()
+        {
+            using (var logger = new FileLogger(folder, "app.log", EventLevel.Informational, true))
+            {
+                using (new FileStream(FilePath, FileMode.Create, FileAccess.Write, FileShare.None))
+                {
+                    logger.WriteLog(EventLevel.Informational, "in use");
+                }
+
+                logger.WriteLog(EventLevel.Informational, "free");
+            }
+
+            Assert.EndsWith("free", Assert.Single(File.ReadAllLines(FilePath)));
+        }
+
+        [Fact]
         public void LogException_AppendsTheExceptionAtError()
         {
             var ex = new InvalidOperationException("boom");
