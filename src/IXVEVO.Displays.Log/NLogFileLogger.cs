@@ -70,7 +70,7 @@ namespace IXVEVO.Displays.Log
 
         public void LogException(Exception ex)
         {
-            logger.Error<Exception>(ex);
+            logger.Error(ex);
         }
 
         public void WriteLog(string source, EventLevel logType, string message)
