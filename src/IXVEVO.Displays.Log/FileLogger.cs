@@ -5,9 +5,6 @@ using System;
 
 using IXVEVO.Displays.Utilities;
 
-using System.Threading.Tasks;
-using System.Diagnostics;
-
 namespace IXVEVO.Displays.Log
 {
     /// <summary>
